@@ -65,10 +65,12 @@ namespace Crosstales.DJ.Set
             foreach (string file in Directory.GetFiles(Path).OrderBy(file => System.IO.Path.GetFileName(file), StringComparer.Ordinal))
             {
                string extension = System.IO.Path.GetExtension(file).TrimStart('.');
-               AudioFormat[] formats = Enum.GetValues<AudioFormat>().Where(format => format.ToString().Equals(extension, StringComparison.OrdinalIgnoreCase)).ToArray();
 
-               if (formats.Length > 0)
-                  newRecords.Add(readRecord(file, formats[0]));
+               foreach (AudioFormat format in Enum.GetValues<AudioFormat>())
+               {
+                  if (format.ToString().Equals(extension, StringComparison.OrdinalIgnoreCase))
+                     newRecords.Add(readRecord(file, format));
+               }
             }
          }
 

@@ -24,9 +24,9 @@ namespace Tests
       public FolderSetTests()
       {
          Directory.CreateDirectory(folder);
-         writeWav("a.wav", 1, "Alpha", "Beatles", "One", "Rock", 1990);
-         writeWav("b.wav", 3, "Beta", "Abba", "Two", "Pop", 2000);
-         writeWav("b-side.wav", 2, "Gamma", "Abba", "One", "Jazz", 2001);
+         writeWav("a.wav", 1, "Alpha", "Cobalt", "One", "Rock", 1990);
+         writeWav("b.wav", 3, "Beta", "Amber", "Two", "Pop", 2000);
+         writeWav("b-side.wav", 2, "Gamma", "Amber", "One", "Jazz", 2001);
          writeWav("d.WAV", 1, null, null, null, null, 0);
          File.WriteAllBytes(Path.Combine(folder, "e.mp3"), new byte[100]);
          File.WriteAllText(Path.Combine(folder, "notes.txt"), "not audio");
@@ -104,7 +104,7 @@ namespace Tests
          Assert.Equal(Path.Combine(folder, "a.wav"), a.FilePath);
          Assert.Equal(new FileInfo(a.FilePath).Length, a.FileSize);
          Assert.Equal(AudioFormat.WAV, a.Format);
-         Assert.Equal(new object[] { "Alpha", "Beatles", "One", "Rock", 1990 }, new object[] { a.Title, a.Artist, a.Album, a.Genre, a.Year });
+         Assert.Equal(new object[] { "Alpha", "Cobalt", "One", "Rock", 1990 }, new object[] { a.Title, a.Artist, a.Album, a.Genre, a.Year });
          Assert.Equal(1.0, a.Duration, 2);
 
          Assert.Equal(AudioFormat.WAV, record("d").Format);
@@ -195,7 +195,7 @@ namespace Tests
       public void Totals_CountPlaytimeAndSize()
       {
          set.Load();
-         set.Filter = new RecordFilter { Artist = "abba" };
+         set.Filter = new RecordFilter { Artist = "amber" };
          long size = set.Records.Where(record => record.Name != "a").Sum(record => new FileInfo(record.FilePath).Length);
 
          Assert.Equal(4, set.CountRecords());
@@ -252,10 +252,10 @@ namespace Tests
       public void RecordsBy_EditedFilterRebuildsTheCachedSort()
       {
          set.Load();
-         RecordFilter filter = new RecordFilter { Artist = "abba" };
+         RecordFilter filter = new RecordFilter { Artist = "amber" };
          Assert.Equal("b b-side d e", names(set.RecordsByName(false, filter)));
 
-         filter.Artist = "beatles";
+         filter.Artist = "cobalt";
 
          Assert.Equal("a d e", names(set.RecordsByName(false, filter)));
          Assert.Equal("e d b-side b a", names(set.RecordsByName(true)));
@@ -272,7 +272,7 @@ namespace Tests
          Assert.Equal("e", set.Previous().Name);
          Assert.Equal("a", set.Next().Name);
 
-         RecordFilter filter = new RecordFilter { Artist = "abba" };
+         RecordFilter filter = new RecordFilter { Artist = "amber" };
          Assert.Equal("e", set.Previous(false, filter).Name);
          Assert.Null(set.Next(false, new RecordFilter { Format = "OGG" }));
       }
@@ -300,12 +300,12 @@ namespace Tests
          set.Update();
          Assert.Equal(0, changes);
 
-         set.Filter = new RecordFilter { Artist = "abba" };
+         set.Filter = new RecordFilter { Artist = "amber" };
          set.Update();
          set.Update();
          Assert.Equal(1, changes);
 
-         set.Filter.Artist = "beatles";
+         set.Filter.Artist = "cobalt";
          set.Update();
          set.Update();
          Assert.Equal(2, changes);
